@@ -250,7 +250,7 @@ namespace PHL7000
     [DllImport("OBCSDKEVC.dll", EntryPoint = "BCT_DisableKeyNotification", SetLastError = true)]
     extern static bool CEBCT_DisableKeyNotification(Byte KeyMask);
 
-    [DllImport("OBCSDKEVC.dll", EntryPoint = "BCT_ShowVersion", SetLastError = true)]
+    [DllImport("OBCSDKEVC.dll", EntryPoint = "BCT_ShowVersion", SetLastError = true, CharSet = CharSet.Unicode)]
     extern static bool CEBCT_ShowVersion(String fwString);
 
     [DllImport("OBCSDKEVC.Dll", EntryPoint = "BCT_MaskBarCodeKeyWEDGE", SetLastError = true)]
