@@ -909,7 +909,7 @@ namespace PHL7000
     {	// get/set mic gain level, 0-10, mute = 0
       get
       {
-        return ((Int32)m_API.PHL7K_MIC_GET());
+        return (m_API.PHL7K_MIC_GET());
       }
       set
       {
