@@ -480,9 +480,7 @@ namespace PHL7000
 
     protected override void WndProc(ref Microsoft.WindowsCE.Forms.Message m)
     {
-      Int32 key = m.Msg;
-
-      if (key == WM_BCS_NOTIFY) // check app defined message
+      if (m.Msg == WM_BCS_NOTIFY) // check app defined message
       {
         if ((Int32)m.LParam == 0) // (NOTIFY_READ_OK)
         {
@@ -538,8 +536,7 @@ namespace PHL7000
     {	// to get and set backlight status
       get
       {
-        Int32 bklight = 0;
-        bklight = m_API.KPDGetBacklight();
+        Int32 bklight = m_API.KPDGetBacklight();
         if (bklight == 0)
           return ( false );
         else
